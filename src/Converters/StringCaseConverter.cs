@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using PrineNo.Helpers;
-using PrineNo.Resources;
 using Xamarin.Forms;
 using Acr.UserDialogs;
 

@@ -9,8 +9,6 @@ using Data.SharePoint.Authentication;
 using Data.SharePoint.Clients;
 using FreshMvvm;
 using MonkeyCache.FileStore;
-using Plugin.Media;
-using Plugin.Media.Abstractions;
 using RestSharp.Authenticators;
 using SharedLogic;
 using System;

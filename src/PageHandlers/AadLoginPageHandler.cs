@@ -31,6 +31,10 @@ namespace PrineNo.PageHandlers
 
         public override string Title { get { return "AadLoginPageHandler"; } }
 
+        protected virtual string UserNameField => "loginfmt";
+
+        protected virtual string PasswordField => "passwd";
+
         public override bool CanHandle(string url)
         {
             try
@@ -94,12 +98,12 @@ namespace PrineNo.PageHandlers
 
         private void HandleNavigated(WebView webView, string url, UserCredential credential)
         {
-            string userNameField = "loginfmt";
+            string userNameField = UserNameField;
             // Backslashes are escaped before quotes, so the backslashes added for quotes are not
             // doubled again. The value then stays inside a single-quoted JavaScript string. For
             // example, o'neil becomes o\'neil.
             string userNameValue = credential.Username.ToLower().Replace("\\", "\\\\").Replace("'", "\\'");
-            string passwordField = "passwd";
+            string passwordField = PasswordField;
             SecureString passwordValue = credential.Password;
 
             // If ToInsecureString returns null, the password becomes an empty string and is

@@ -10,7 +10,6 @@ using PrineNo.Controls;
 using FreshMvvm;
 using PrineNo.Areas.Main;
 using Core.Helpers;
-using Data.SharePoint.UserProfile;
 using PrineNo.Helpers;
 
 namespace PrineNo.PageHandlers

@@ -5,8 +5,6 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using PrineNo.Controls;
-using Core.DradeVikAPI;
-using Core.DradeVikAPI.Models;
 using PrineNo.Areas.Main;
 using FreshMvvm;
 using Core.Helpers;

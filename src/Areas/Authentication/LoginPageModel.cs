@@ -8,7 +8,6 @@ using Acr.UserDialogs;
 using SharedLogic;
 using Core.Models;
 using Core.Security;
-using PrineNo.Areas.Places;
 using System.Net;
 using PrineNo.Helpers;
 using PrineNo.Areas.Registration;
@@ -214,6 +213,19 @@ namespace PrineNo.Areas.Authentication
 				});
 			}
 		}
+
+		internal const string HelpdeskNumber = "+61 3 0000 0000";
+
+		/// <summary>The terms of use, shown from the sign-in and registration pages.</summary>
+		internal static readonly string TermsOfUseText = "This system (including all related equipment, networks and network devices) is the property of Example Operations Pty Ltd(Example Transit) and is for authorised access and use only.By proceeding to access and use this system, you acknowledge and agree to the below"
+			+ Environment.NewLine + Environment.NewLine
+			+ "1 - You are authorised by Example Transit to access and use this system;" + Environment.NewLine
+			+ "2 - You are using your own unique login identification provided by Example Transit; " + Environment.NewLine
+			+ "3 - You agree to all applicable Example Transit policies including security and acceptable use policies; and" + Environment.NewLine
+			+ "4 - All activity, which includes your activity, on this system is monitored and audited for lawful and unlawful activities, and no privacy is guaranteed by Example Transit, except in accordance with applicable privacy law."
+			+ Environment.NewLine + Environment.NewLine
+			+ "You must contact Example Transit Service Desk(" + HelpdeskNumber + ") if you require clarification or further information on the access and use of this system.";
+
 		public Command TermsOfUse
 		{
 			get
@@ -222,14 +234,7 @@ namespace PrineNo.Areas.Authentication
 				{
 					try
 					{
-						_dialogs.Alert("This system (including all related equipment, networks and network devices) is the property of Example Operations Pty Ltd(Example Transit) and is for authorised access and use only.By proceeding to access and use this system, you acknowledge and agree to the below"
-							+ Environment.NewLine + Environment.NewLine
-							+ "1 - You are authorised by Example Transit to access and use this system;" + Environment.NewLine
-							+ "2 - You are using your own unique login identification provided by Example Transit; " + Environment.NewLine
-							+ "3 - You agree to all applicable Example Transit policies including security and acceptable use policies; and" + Environment.NewLine
-							+ "4 - All activity, which includes your activity, on this system is monitored and audited for lawful and unlawful activities, and no privacy is guaranteed by Example Transit, except in accordance with applicable privacy law."
-							+ Environment.NewLine + Environment.NewLine
-							+ "You must contact Example Transit Service Desk(+61 3 0000 0000) if you require clarification or further information on the access and use of this system.", "Terms of Use");
+						_dialogs.Alert(TermsOfUseText, "Terms of Use");
 					}
 					catch
 					{

@@ -112,7 +112,7 @@ namespace PrineNo.Areas.Main
 
                 // Both prompts only run on intranet staff app pages, not on external sites opened
                 // in the web view.
-                if (data.Contains("https://intranet.example/sites/staffapp/", StringComparison.OrdinalIgnoreCase))
+                if (data.Contains("https://staffportal.example/sites/staffapp/", StringComparison.OrdinalIgnoreCase))
                 {
                     var lastPasswordPromptCheck = Utils.GetLastPasswordPromptCheckCached();
                     if (!lastPasswordPromptCheck.HasValue || Utils.PerformPasswordCheck(lastPasswordPromptCheck, _passwordCheckFrequencyHrs))
@@ -131,7 +131,7 @@ namespace PrineNo.Areas.Main
                 }
 
                 // if we come back from external pages, enable the button
-                if (!bottomBar.CanTap && data.Contains("https://intranet.example/sites/staffapp/mobile/Pages/app.aspx#", StringComparison.OrdinalIgnoreCase))
+                if (!bottomBar.CanTap && data.Contains("https://staffportal.example/sites/staffapp/mobile/Pages/app.aspx#", StringComparison.OrdinalIgnoreCase))
                 {
                     // Not awaited. The handler returns at once and taps are re-enabled 3 seconds
                     // later.
@@ -166,11 +166,11 @@ namespace PrineNo.Areas.Main
                     // the news page.
                     if (Utils.IsNewsArchiveArticleUrl(url) && !Utils.IsNewsArchiveUrl(url))
                     {
-                        hybridWebView.Source = "https://intranet.example/sites/staffapp/mobile/Pages/app.aspx#/news/archive/page-next";
+                        hybridWebView.Source = "https://staffportal.example/sites/staffapp/mobile/Pages/app.aspx#/news/archive/page-next";
                     }
                     else
                     {
-                        hybridWebView.Source = "https://intranet.example/sites/staffapp/mobile/Pages/app.aspx#/news";
+                        hybridWebView.Source = "https://staffportal.example/sites/staffapp/mobile/Pages/app.aspx#/news";
                     }                     
                     bottomBar.ToggleTabs(true);
                     return true;
@@ -179,7 +179,7 @@ namespace PrineNo.Areas.Main
                 if (!Utils.IsNewsUrl(url))
                 {
                     // redirect back to news page
-                    hybridWebView.Source = "https://intranet.example/sites/staffapp/mobile/Pages/app.aspx#/news";
+                    hybridWebView.Source = "https://staffportal.example/sites/staffapp/mobile/Pages/app.aspx#/news";
                     bottomBar.ToggleTabs(true);
                     return true;
                 }

@@ -48,16 +48,16 @@ namespace PrineNo.Areas.Main
             {
                 if ("news" == initData.ToString())
                 {
-                    PageUrl = "https://intranet.example/sites/staffapp/mobile/Pages/app.aspx#/news";
+                    PageUrl = "https://staffportal.example/sites/staffapp/mobile/Pages/app.aspx#/news";
                 }
                 else if ("mytools" == initData.ToString())
                 {
-                    PageUrl = "https://intranet.example/sites/staffapp/mobile/Pages/app.aspx#/my-tools";
+                    PageUrl = "https://staffportal.example/sites/staffapp/mobile/Pages/app.aspx#/my-tools";
                 }
             }
             else
             {
-                PageUrl = "https://intranet.example/sites/staffapp/mobile/Pages/app.aspx#/news";
+                PageUrl = "https://staffportal.example/sites/staffapp/mobile/Pages/app.aspx#/news";
             }
         }
 
@@ -90,7 +90,7 @@ namespace PrineNo.Areas.Main
                 {
                     try
                     {
-                        PageUrl = "https://intranet.example/sites/staffapp/mobile/Pages/app.aspx#/news";
+                        PageUrl = "https://staffportal.example/sites/staffapp/mobile/Pages/app.aspx#/news";
                     }
                     catch (Exception ex)
                     {
@@ -108,7 +108,7 @@ namespace PrineNo.Areas.Main
                 {
                     try
                     {
-                        PageUrl = "https://intranet.example/sites/staffapp/mobile/Pages/app.aspx#/my-tools";
+                        PageUrl = "https://staffportal.example/sites/staffapp/mobile/Pages/app.aspx#/my-tools";
                     }
                     catch (Exception ex)
                     {

@@ -11,7 +11,6 @@ using System.Timers;
 using Xamarin.Essentials;
 using MonkeyCache.FileStore;
 using Acr.UserDialogs;
-using Microsoft.AppCenter.Analytics;
 
 namespace PrineNo.Areas.Main
 {
@@ -53,7 +52,7 @@ namespace PrineNo.Areas.Main
 							// Intranet links are shown inside the home page rather than pushed.
 							// The link text has to contain this exact prefix, since anything else
 							// holding "http" falls to the web view branch.
-							if (data.Contains("https://portal.example/sites/staffapp/mobile/Pages/app.aspx#"))
+							if (data.Contains("https://staffportal.example/sites/staffapp/mobile/Pages/app.aspx#"))
 							{
 								var mainPage = _navigationPage.CurrentPage as MainPage;
 

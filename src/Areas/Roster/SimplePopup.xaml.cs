@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Rg.Plugins.Popup.Animations;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,0 +1,8 @@
+namespace Core.Models
+{
+    public class ConfigItem
+    {
+        public string Title { get; set; }
+        public string Value { get; set; }
+    }
+}
