@@ -33,7 +33,7 @@ namespace PrineNo.Host
         public static Phone Start()
         {
             var phone = new Phone();
-            SynchronizationContext.SetSynchronizationContext(phone.Main);
+            using var main = phone.Main.Enter();
             Device.PlatformServices = new PlatformServices(phone.Main);
             Device.Info = new ScreenInfo();
             DependencyService.RegisterSingleton<Xamarin.Forms.Internals.ISystemResourcesProvider>(new SystemResources());
@@ -66,6 +66,7 @@ namespace PrineNo.Host
         /// <summary>Runs the main thread's work until none arrives for idleMilliseconds.</summary>
         public void Pump(int idleMilliseconds = 300)
         {
+            using var main = Main.Enter();
             do
             {
                 while (Main.RunOne(TimeSpan.Zero)) { }
@@ -77,6 +78,7 @@ namespace PrineNo.Host
         /// <summary>Pumps until the condition holds; false when it did not within the time.</summary>
         public bool WaitFor(Func<bool> condition, int seconds = 10)
         {
+            using var main = Main.Enter();
             var until = DateTime.Now.AddSeconds(seconds);
             while (!condition())
             {

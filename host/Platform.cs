@@ -23,6 +23,19 @@ namespace PrineNo.Host
 
         public void Invoke(Action action) => _queue.Add(action);
 
+        /// <summary>Makes this the calling thread's context, as it is on the main thread, until the result is disposed.</summary>
+        public IDisposable Enter()
+        {
+            var previous = Current;
+            SetSynchronizationContext(this);
+            return new Exit(() => SetSynchronizationContext(previous));
+        }
+
+        sealed class Exit(Action action) : IDisposable
+        {
+            public void Dispose() => action();
+        }
+
         public override void Post(SendOrPostCallback d, object state) => _queue.Add(() => d(state));
 
         /// <summary>Runs the next piece of work that arrives within wait; false when none did.</summary>

@@ -27,17 +27,20 @@ namespace PrineNo.Tests
         {
             Console.SetOut(TextWriter.Synchronized(_output));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
-            Server = IntranetServer.StartAsync().Result;
+            Server = Task.Run(() => IntranetServer.StartAsync()).Result;
             Environment.SetEnvironmentVariable("PRINENO_SERVER", Server.Url);
             Phone = Phone.Start();
         }
 
         public void Dispose()
         {
-            Server.DisposeAsync().AsTask().Wait();
+            StopServer();
             Console.SetOut(ConsoleOut);
             Directory.Delete(DataFolder, true);
         }
+
+        /// <summary>Stops the server off the main thread, whose queue nobody pumps while the test waits.</summary>
+        protected void StopServer() => Task.Run(() => Server.DisposeAsync().AsTask()).Wait();
 
         /// <summary>What the app, the device and the server wrote to the console.</summary>
         protected string Output => _output.ToString();
