@@ -114,7 +114,7 @@ namespace PrineNo.Host
     {
         public SQLiteConnection GetConnection()
         {
-            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PrineNo");
+            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "PrineNo");
             Directory.CreateDirectory(folder);
             return new SQLiteConnection(Path.Combine(folder, "prineno.db3"));
         }

@@ -17,7 +17,7 @@ namespace MonkeyCache.FileStore
 
         public static Barrel Current { get; } = new Barrel();
 
-        string Folder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), ApplicationId, "MonkeyCache");
+        string Folder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), ApplicationId, "MonkeyCache");
 
         string FileOf(string key)
         {

@@ -70,7 +70,7 @@ namespace Xamarin.Essentials
     {
         static readonly object Lock = new object();
 
-        static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "xamarin.essentials", "securestorage.json");
+        static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "xamarin.essentials", "securestorage.json");
 
         public static Task<string> GetAsync(string key)
         {
