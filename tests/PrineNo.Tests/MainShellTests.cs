@@ -1,0 +1,199 @@
+using PrineNo.Areas.Main;
+using PrineNo.Areas.Roster;
+using PrineNo.Areas.Settings;
+using PrineNo.Areas.WebView;
+using PrineNo.Areas.Yoursay;
+using PrineNo.Controls;
+using PrineNo.Helpers;
+using PrineNo.PageHandlers;
+using Xamarin.Forms;
+
+namespace PrineNo.Tests
+{
+    public class MainShellTests : AppTest
+    {
+        const string App = "https://staffportal.example/sites/staffapp/mobile/Pages/app.aspx#";
+        const string ChangePasswordUrl = "https://account.activedirectory.windowsazure.com/ChangePassword.aspx?BrandContextID=O365&ruO365=";
+
+        string Url => Phone.WebViews.UrlOf(Phone.TopWebView());
+
+        [Fact]
+        public void Tabs_web_view_messages_and_the_back_button()
+        {
+            SignInWithPin();
+            Assert.Equal(App + "/news", Url);
+            Tap("My Tools");
+            Assert.Equal(App + "/my-tools", Url);
+
+            Phone.Run($"open {App}/my-tools/page-next/timesheets");
+            Phone.Run("back");
+            Assert.Equal(App + "/my-tools", Url);
+            Phone.Run($"open {App}/news/archive/page-next/article-7");
+            Phone.Run("back");
+            Assert.Equal(App + "/news/archive/page-next", Url);
+            Phone.Run($"open {App}/news/article-9");
+            Phone.Run("back");
+            Assert.Equal(App + "/news", Url);
+            Phone.Run($"open {App}/help");
+            Phone.Run("back");
+            Assert.Equal(App + "/news", Url);
+            Phone.Run("back");
+            Assert.Contains("[host] the app went to the background", Output);
+
+            Phone.Run("post roster");
+            WaitForPage<RosterPage>();
+            Phone.Run("back");
+            Phone.Run("post yoursay");
+            WaitForPage<YoursayPage>();
+            Phone.Run("back");
+            Phone.Run("post https://timetables.example.com/routes");
+            WaitForPage<WebViewPage>();
+            Assert.Equal("https://timetables.example.com/routes", Url);
+        }
+
+        [Fact]
+        public void Menu_levels_and_links()
+        {
+            SignInWithPin();
+            Phone.Run("menu");
+            Assert.Contains("Alex", Screen);
+            Assert.Contains("Ding! Version 1.40.0", Screen);
+
+            Tap("- My Tools");
+            Tap("- Policies and forms");
+            Tap("- Safety");
+            Assert.Contains("- Safety policy", Screen);
+            Tap("- Incident form");
+            Assert.Contains("[browser] https://forms.example.com/incident", Output);
+            Tap("- Safety policy");
+            WaitForPage<MainPage>();
+            Assert.Equal(App + "/my-tools/page-next/safety-policy", Url);
+
+            Phone.Run("menu");
+            Tap("Hamburger_Back");
+            Assert.Contains("  Policies and forms", Screen);
+            Tap("- Timetables");
+            WaitForPage<WebViewPage>();
+            Phone.Run("back");
+            Phone.Run("menu");
+            Tap("Hamburger_Back");
+            Assert.Contains("  My Tools", Screen);
+            Tap("- Payroll");
+            Tap("- Vacancies");
+            Assert.Contains("[browser] https://performancemanager10.successfactors.com/sf/start?company=example", Output);
+            Assert.Contains("[browser] http://jobs.staffportal.example/", Output);
+            Tap("- Staff benefits");
+            WaitForPage<MainPage>();
+            Assert.Equal(App + "/my-tools/page-next/staff-benefits", Url);
+
+            Phone.Run("menu");
+            Tap("Hamburger_Back");
+            Tap("- Roster");
+            WaitForPage<RosterPage>();
+            Assert.Contains("[analytics] event: Roster - opened (Area=Roster, Message=Roster - opened, Role=Driver, Location=North Depot)", Output);
+            Phone.Run("back");
+            Phone.Run("menu");
+            Tap("- Your Say");
+            WaitForPage<YoursayPage>();
+            Phone.Run("back");
+            Phone.Run("menu");
+            Tap("] Help");
+            WaitFor(() => Url == App + "/help");
+            Phone.Run("menu");
+            Tap("CHANGE PASSWORD");
+            WaitFor(() => Url == ChangePasswordUrl);
+        }
+
+        [Fact]
+        public void Page_handlers_fill_the_sign_in_pages_behind_the_loading_page()
+        {
+            SignInWithPin(OfficeUser, OfficePassword);
+            Phone.Run("open https://login.microsoftonline.com/<TENANT_ID>/oauth2/authorize?client_id=app");
+            WaitFor(() => Top is AppLoadingPage && Phone.Dialogs.Loading == "Signing in...");
+            Phone.Run("open https://sso.example/adfs/ls/?wa=wsignin1.0");
+            Phone.Run("open https://login.microsoftonline.com/login.srf");
+            Phone.Run("open https://www.convergeinternational.com.au/login");
+
+            WaitFor(() => Phone.WebViews.ScriptsOf(Phone.TopWebView()).Count == 4);
+            var calls = Phone.WebViews.ScriptsOf(Phone.TopWebView()).Select(s => s.Split('\n').Last()).ToList();
+            Assert.StartsWith("customPageHandler.executeLogin({usernameField:'loginfmt', usernameValue:'sam.o\\'brien@company.example', passwordField:'passwd', passwordValue:'Office#2026'", calls[0]);
+            Assert.StartsWith("customPageHandler.executeLogin({usernameField:'UserName', usernameValue:'sam.o\\'brien@company.example', passwordField:'Password'", calls[1]);
+            Assert.Equal("customPageHandler.executeStaySignedIn({checkboxField:'DontShowAgain', checkboxValue:true});", calls[2]);
+            Assert.StartsWith("customEAPPageHandler.executeLogin(", calls[3]);
+        }
+
+        [Fact]
+        public void A_changed_password_is_signed_in_and_saved()
+        {
+            SignInWithPin();
+            Phone.Run("menu");
+            Tap("CHANGE PASSWORD");
+            WaitFor(() => Phone.WebViews.ScriptsOf(Phone.TopWebView()).Count == 1);
+            Assert.Contains("executeEnterOldPassword({oldPasswordField: 'ChangePasswordControl$OldPasswordTextBox', passwordValue: 'Tram#2026'", Phone.WebViews.ScriptsOf(Phone.TopWebView())[0]);
+
+            Phone.Run("password New#2026");
+            WaitFor(() => Url == App + "/news" && Phone.TopWebView().Parent?.Parent is MainPage);
+            var credential = Utils.GetCredentials().Result;
+            Assert.Equal("New#2026", Core.Security.Extensions.ToInsecureString(credential.Password));
+            Assert.NotEmpty(credential.PinHash);
+        }
+
+        [Theory]
+        [InlineData("aad", "https://LOGIN.microsoftonline.com/common/oauth2/authorize?x=1", true)]
+        [InlineData("aad", "https://login.microsoftonline.com/<PORTAL_TENANT_ID>/login", true)]
+        [InlineData("aad", "https://login.microsoftonline.com/another-tenant/oauth2/authorize", false)]
+        [InlineData("adfs", "https://sso.example/adfs/ls/?wa=wsignin1.0", true)]
+        [InlineData("adfs", "https://sso.example/adfs/services/trust", false)]
+        [InlineData("stay", "https://login.microsoftonline.com/<TENANT_ID>/login", true)]
+        [InlineData("eap", "https://www.convergeinternational.com.au/login", true)]
+        [InlineData("eap", "http://www.convergeinternational.com.au/login", false)]
+        [InlineData("eap", "https://www.convergeinternational.com.au/portal/home", false)]
+        [InlineData("change", ChangePasswordUrl + "https://staffportal.example", true)]
+        [InlineData("change", "https://account.activedirectory.windowsazure.com/ChangePassword.aspx?ruO365=&BrandContextID=O365", false)]
+        [InlineData("changed", "https://portal.office.com/ChangePassword.aspx?ReturnCode=0&ruO365=", true)]
+        [InlineData("changed", null, false)]
+        public void Handlers_take_only_their_pages(string handler, string url, bool handles)
+        {
+            PageHandlerBase pageHandler = handler switch
+            {
+                "aad" => new AadLoginPageHandler("<TENANT_ID>"),
+                "adfs" => new AdfsLoginHandler("<TENANT_ID>", "https://sso.example/adfs/ls"),
+                "stay" => new StaySignedInPageHandler("<TENANT_ID>"),
+                "eap" => new EAPPortalPageHandler(),
+                "change" => new ChangePasswordPageHandler(),
+                _ => new SuccessfulChangePasswordPageHandler()
+            };
+            Assert.Equal(handles, pageHandler.CanHandle(url));
+        }
+
+        [Fact]
+        public void The_update_prompt_opens_the_store()
+        {
+            SignInWithPin();
+            Tap("My Tools");
+            WaitFor(() => Phone.Dialogs.Confirming?.Title == "Update to new version");
+            Phone.Run("y");
+            Assert.Contains("[browser] https://play.google.com/store/apps/details?id=com.example.prineno", Output);
+        }
+
+        [Fact]
+        public void The_password_expiry_prompt_opens_the_change_page()
+        {
+            SignInWithPin(OfficeUser, OfficePassword);
+            WaitFor(() => Phone.Dialogs.Confirming?.Title == "Change password");
+            Assert.Equal("Your password is set to expire in 8 days. Would you like to change it now?", Phone.Dialogs.Confirming.Message);
+            Phone.Run("y");
+            WaitFor(() => Phone.WebViews.UrlOf(Phone.TopWebView()) == ChangePasswordUrl);
+        }
+
+        [Fact]
+        public void Settings_opens_from_the_main_page()
+        {
+            SignInWithPin();
+            Tap("Settings");
+            WaitForPage<SettingsPage>();
+            Assert.Contains("- C#", Screen);
+            Assert.Contains("Input text:", Screen);
+        }
+    }
+}
