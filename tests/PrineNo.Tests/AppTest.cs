@@ -56,9 +56,9 @@ namespace PrineNo.Tests
 
         protected void Type(string label, string value) => Phone.Run($"type {Item(label)} {value}");
 
-        protected int Item(string text)
+        protected int Item(string text, bool exactly = false)
         {
-            var line = Screen.Split('\n').FirstOrDefault(l => l.StartsWith('[') && l.Contains(text))
+            var line = Screen.Split('\n').FirstOrDefault(l => l.StartsWith('[') && (exactly ? l.EndsWith(text) : l.Contains(text)))
                 ?? throw new Xunit.Sdk.XunitException($"No item '{text}' on the screen:\n{Screen}");
             return int.Parse(line[1..line.IndexOf(']')]);
         }

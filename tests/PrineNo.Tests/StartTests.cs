@@ -1,5 +1,4 @@
 using PrineNo.Areas.Authentication;
-using PrineNo.Controls;
 using PrineNo.Host;
 
 namespace PrineNo.Tests
@@ -14,6 +13,36 @@ namespace PrineNo.Tests
 
             Phone = Phone.Start();
             Assert.IsType<PinPage>(Top);
+        }
+
+        [Fact]
+        public void A_stored_credential_that_no_longer_decrypts_starts_on_sign_in()
+        {
+            SignInWithPin();
+            File.Delete(Path.Combine(DataFolder, "xamarin.essentials", "securestorage.json"));
+
+            Phone = Phone.Start();
+            Assert.IsType<LoginPage>(Top);
+        }
+
+        [Fact]
+        public void Root_traces_show_the_security_notice_then_close_the_app()
+        {
+            Directory.CreateDirectory("/su/bin");
+            File.WriteAllText("/su/bin/su", "");
+            try
+            {
+                Phone = Phone.Start();
+                WaitFor(() => Phone.Dialogs.Confirming != null);
+                Assert.Equal("Rooted device detected", Phone.Dialogs.Confirming.Title);
+                Assert.Contains("/su/bin/su", Phone.Dialogs.Confirming.Message);
+                Phone.Run("y");
+                Assert.True(Phone.Closed);
+            }
+            finally
+            {
+                Directory.Delete("/su", true);
+            }
         }
     }
 }

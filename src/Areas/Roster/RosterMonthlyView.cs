@@ -36,7 +36,7 @@ namespace PrineNo.Areas.Roster
             {
                 var date = day;
                 var duty = Rosters?.FirstOrDefault(r => r.Date.Date == date);
-                var cell = new Label { Text = duty == null ? $"{date.Day}" : $"{date.Day} {duty.DutyID ?? duty.DutyType}".TrimEnd(), HorizontalTextAlignment = TextAlignment.Center };
+                var cell = new Label { Text = duty == null ? $"{date.Day}" : $"{date.Day} {(string.IsNullOrEmpty(duty.DutyID) ? duty.DutyType : duty.DutyID)}", HorizontalTextAlignment = TextAlignment.Center };
                 cell.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => DateClicked?.Execute(date)) });
                 var index = offset + date.Day - 1;
                 grid.Children.Add(cell, index % 7, index / 7 + 1);
