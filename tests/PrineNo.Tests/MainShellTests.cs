@@ -25,18 +25,13 @@ namespace PrineNo.Tests
             Tap("My Tools");
             Assert.Equal(App + "/my-tools", Url);
 
-            Phone.Run($"open {App}/my-tools/page-next/timesheets");
-            Phone.Run("back");
-            Assert.Equal(App + "/my-tools", Url);
-            Phone.Run($"open {App}/news/archive/page-next/article-7");
-            Phone.Run("back");
-            Assert.Equal(App + "/news/archive/page-next", Url);
-            Phone.Run($"open {App}/news/article-9");
-            Phone.Run("back");
-            Assert.Equal(App + "/news", Url);
-            Phone.Run($"open {App}/help");
-            Phone.Run("back");
-            Assert.Equal(App + "/news", Url);
+            var backFrom = new[] { ("/my-tools/page-next/timesheets", "/my-tools"), ("/news/archive/page-next/article-7", "/news/archive/page-next"), ("/news/article-9", "/news"), ("/help", "/news") };
+            foreach (var (page, back) in backFrom)
+            {
+                Phone.Run($"open {App}{page}");
+                Phone.Run("back");
+                Assert.Equal(App + back, Url);
+            }
             Phone.Run("back");
             Assert.Contains("[host] the app went to the background", Output);
 
@@ -102,6 +97,20 @@ namespace PrineNo.Tests
             Phone.Run("menu");
             Tap("CHANGE PASSWORD");
             WaitFor(() => Url == ChangePasswordUrl);
+        }
+
+        [Fact]
+        public void Links_use_the_cached_config_when_the_server_does_not_answer()
+        {
+            SignInWithPin();
+            Phone.Run("menu");
+            Tap("- My Tools");
+            Tap("- Policies and forms");
+            Tap("- Safety");
+            StopServer();
+            Tap("- Incident form");
+            Assert.Contains("Config not loaded, the cached copy is used", Output);
+            Assert.Contains("[browser] https://forms.example.com/incident", Output);
         }
 
         [Fact]

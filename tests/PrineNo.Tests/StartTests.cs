@@ -38,6 +38,7 @@ namespace PrineNo.Tests
                 Assert.Contains("/su/bin/su", Phone.Dialogs.Confirming.Message);
                 Phone.Run("y");
                 Assert.True(Phone.Closed);
+                Assert.Contains("[analytics] error: InsecureDeviceException: Insecure device detected (ExceptionMethodParent=MoveNext, Message=/su/bin/su)", Output);
             }
             finally
             {

@@ -19,29 +19,23 @@ namespace Data.Services
 
         public Task<AuthenticatedUser> GetUser() => Task.FromResult(_connection.Table<AuthenticatedUser>().FirstOrDefault());
 
-        /// <summary>Only one user is kept on the device.</summary>
-        public Task SaveUser(AuthenticatedUser user)
-        {
-            _connection.RunInTransaction(() =>
-            {
-                _connection.DeleteAll<AuthenticatedUser>();
-                _connection.Insert(user);
-            });
-            return Task.CompletedTask;
-        }
+        public Task SaveUser(AuthenticatedUser user) => Replace(user);
 
         public Task<DeviceToken> GetDevice() => Task.FromResult(_connection.Table<DeviceToken>().FirstOrDefault());
 
-        public Task SaveDevice(DeviceToken device)
+        public Task SaveDevice(DeviceToken device) => Replace(device);
+
+        public void ResetData() => _connection.DeleteAll<AuthenticatedUser>();
+
+        /// <summary>The device keeps one user and one push registration: the new row replaces any other.</summary>
+        Task Replace<T>(T row)
         {
             _connection.RunInTransaction(() =>
             {
-                _connection.DeleteAll<DeviceToken>();
-                _connection.Insert(device);
+                _connection.DeleteAll<T>();
+                _connection.Insert(row);
             });
             return Task.CompletedTask;
         }
-
-        public void ResetData() => _connection.DeleteAll<AuthenticatedUser>();
     }
 }
