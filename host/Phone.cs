@@ -41,6 +41,8 @@ namespace PrineNo.Host
             DependencyService.RegisterSingleton<ICookieService>(new CookieService());
             DependencyService.RegisterSingleton<PrineNo.Interfaces.ICustomService>(new CustomService(phone));
             Acr.UserDialogs.UserDialogs.Instance = phone.Dialogs;
+            // A second start in one process (the tests do this) leaves nothing of the earlier app
+            // on screen or subscribed to its messages.
             while (PopupNavigation.Instance.PopupStack.Count > 0)
                 PopupNavigation.Instance.PopAsync();
             GC.Collect();
@@ -98,7 +100,7 @@ namespace PrineNo.Host
                 _appearing = top;
                 if (top != null) ((IPageController)top).SendAppearing();
             }
-            foreach (var webView in Descendants(top).Concat(Descendants(Leaf(App.MainPage))).OfType<WebView>())
+            foreach (var webView in WebViewsOnScreen())
                 WebViews.Attach(webView);
         }
 
@@ -117,7 +119,9 @@ namespace PrineNo.Host
         };
 
         /// <summary>The web view on top, or under a modal page such as the loading page.</summary>
-        public WebView TopWebView() => Descendants(TopPage()).Concat(Descendants(Leaf(App.MainPage))).OfType<WebView>().FirstOrDefault();
+        public WebView TopWebView() => WebViewsOnScreen().FirstOrDefault();
+
+        IEnumerable<WebView> WebViewsOnScreen() => Descendants(TopPage()).Concat(Descendants(Leaf(App.MainPage))).OfType<WebView>();
 
         static IEnumerable<Element> Descendants(Element element)
         {
