@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.Analytics;
 using Core.Models;
 using MonkeyCache.FileStore;
 using Newtonsoft.Json.Linq;
@@ -14,19 +12,8 @@ namespace SharedLogic
 
         /// <summary>The journey routes from the server, cached; the cached ones when it does not answer.</summary>
         public static List<string> LoadJourneyRoutes()
-        {
-            try
-            {
-                var routes = Site.Client<JObject>().GetListItems("JourneyRoutes").Select(r => r.Value<string>("Title")).ToList();
-                Barrel.Current.Add(RoutesKey, routes, TimeSpan.FromDays(30));
-                return routes;
-            }
-            catch (Exception ex)
-            {
-                AnalyticsService.ReportException(ex, "Journey routes not loaded, the cached ones are used");
-                return Barrel.Current.Get<List<string>>(RoutesKey) ?? new List<string>();
-            }
-        }
+            => Site.LoadCached(RoutesKey, () => Site.Client<JObject>().GetListItems("JourneyRoutes").Select(r => r.Value<string>("Title")).ToList(),
+                "Journey routes not loaded, the cached ones are used");
 
         /// <summary>The cached routes, loaded first when none are cached.</summary>
         public static List<string> GetJourneyRoutes() => Barrel.Current.Get<List<string>>(RoutesKey) ?? LoadJourneyRoutes();
