@@ -42,9 +42,10 @@ namespace PrineNo.Host
             DependencyService.RegisterSingleton<PrineNo.Interfaces.ICustomService>(new CustomService(phone));
             Acr.UserDialogs.UserDialogs.Instance = phone.Dialogs;
             // A second start in one process (the tests do this) leaves nothing of the earlier app
-            // on screen or subscribed to its messages.
+            // on screen, in its unlock time or subscribed to its messages, as a new process would.
             while (PopupNavigation.Instance.PopupStack.Count > 0)
                 PopupNavigation.Instance.PopAsync();
+            Helpers.Utils.LastUnlockTime = null;
             GC.Collect();
             GC.WaitForPendingFinalizers();
 

@@ -34,7 +34,7 @@ namespace PrineNo
 
         /// <summary>
         /// Starts on the security notice when the device is rooted or jailbroken, on the PIN page when a
-        /// user is stored whose credential still decrypts, and on sign-in otherwise.
+        /// user is stored who set a PIN and whose credential still decrypts, and on sign-in otherwise.
         /// </summary>
         public App()
         {

@@ -35,10 +35,11 @@ namespace SharedLogic
             return new UserCredential { Username = user.Username, Password = password.ToSecureString(), PinHash = user.PinHash };
         }
 
+        /// <summary>True when a user who set a PIN is stored and the password still decrypts.</summary>
         public static async Task<bool> VerifyEncryption()
         {
             var user = await DatabaseManager.GetUser();
-            return user != null && await CredentialEncryption.Decrypt(user.EncryptedPassword) != null;
+            return user != null && !string.IsNullOrEmpty(user.PinHash) && await CredentialEncryption.Decrypt(user.EncryptedPassword) != null;
         }
     }
 }

@@ -39,17 +39,9 @@ namespace PrineNo.Tests
         }
 
         [Fact]
-        public void Unlock_lock_sign_out_and_forgot_pin()
+        public void Lock_after_the_first_pin_unlock_sign_out_and_forgot_pin()
         {
             SignInWithPin();
-
-            Phone.Run("menu");
-            Tap("SIGN OUT");
-            WaitForPage<PinPage>();
-            EnterPin("9999");
-            Assert.Contains(Alerts, a => a.StartsWith("Incorrect PIN"));
-            EnterPin("1234");
-            WaitForPage<MainPage>();
 
             Phone.Run("sleep");
             Phone.Run("resume 9");
@@ -57,7 +49,14 @@ namespace PrineNo.Tests
             Phone.Run("sleep");
             Phone.Run("resume 2");
             WaitForPage<PinPage>();
+            EnterPin("9999");
+            Assert.Contains(Alerts, a => a.StartsWith("Incorrect PIN"));
+            EnterPin("1234");
+            WaitForPage<MainPage>();
 
+            Phone.Run("menu");
+            Tap("SIGN OUT");
+            WaitForPage<PinPage>();
             Tap("FORGOT PIN?");
             WaitForPage<LoginPage>();
             Assert.Null(Utils.GetUser().Result);

@@ -6,8 +6,12 @@ namespace PrineNo.Tests
     public class StartTests : AppTest
     {
         [Fact]
-        public void Starts_on_sign_in_then_on_the_pin_page_once_a_user_is_stored()
+        public void Starts_on_sign_in_then_on_the_pin_page_once_a_user_with_a_pin_is_stored()
         {
+            Assert.IsType<LoginPage>(Top);
+            SignIn(Driver, DriverPassword);
+            WaitForPage<PinPage>();
+            Phone = Phone.Start();
             Assert.IsType<LoginPage>(Top);
             SignInWithPin();
 
@@ -28,8 +32,9 @@ namespace PrineNo.Tests
         [Fact]
         public void Root_traces_show_the_security_notice_then_close_the_app()
         {
+            var created = new[] { "/su", "/su/bin", "/su/bin/su" }.Where(path => !Path.Exists(path)).ToList();
             Directory.CreateDirectory("/su/bin");
-            File.WriteAllText("/su/bin/su", "");
+            if (created.Contains("/su/bin/su")) File.WriteAllText("/su/bin/su", "");
             try
             {
                 Phone = Phone.Start();
@@ -42,7 +47,9 @@ namespace PrineNo.Tests
             }
             finally
             {
-                Directory.Delete("/su", true);
+                created.Reverse();
+                foreach (var path in created)
+                    if (Directory.Exists(path)) Directory.Delete(path); else File.Delete(path);
             }
         }
     }

@@ -136,6 +136,7 @@ namespace PrineNo.Areas.Authentication
             }
             var credential = await CredentialManager.GetCredentials();
             await CredentialManager.SaveNewCredential(credential.Username, credential.Password, HashPin(Pin));
+            Utils.ResetAppActivity();
             IOCController.RegisterAuthenticator();
             Application.Current.MainPage = new MasterNavigationService();
         }
