@@ -120,11 +120,10 @@ namespace PrineNo.Host
         }
     }
 
-    /// <summary>The cookies of the web view stand-in.</summary>
     sealed class CookieService : ICookieService
     {
-        public System.Net.CookieContainer Cookies { get; private set; } = new();
-        public void ClearAllCookies() => Cookies = new System.Net.CookieContainer();
+        /// <summary>Nothing to clear: the web view stand-in keeps no cookies.</summary>
+        public void ClearAllCookies() { }
     }
 
     sealed class CustomService : ICustomService

@@ -31,7 +31,7 @@ namespace PrineNo.PageHandlers
             }
             catch (Exception ex)
             {
-                AnalyticsService.ReportException(ex, $"Page handler ${Title} threw an exception on CanHandle");
+                AnalyticsService.ReportException(ex, $"Page handler {Title} threw an exception on CanHandle");
                 return false;
             }
         }

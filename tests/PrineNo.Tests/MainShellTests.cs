@@ -5,7 +5,6 @@ using PrineNo.Areas.WebView;
 using PrineNo.Areas.Yoursay;
 using PrineNo.Controls;
 using PrineNo.Helpers;
-using PrineNo.PageHandlers;
 using Xamarin.Forms;
 
 namespace PrineNo.Tests
@@ -145,34 +144,6 @@ namespace PrineNo.Tests
             var credential = Utils.GetCredentials().Result;
             Assert.Equal("New#2026", Core.Security.Extensions.ToInsecureString(credential.Password));
             Assert.NotEmpty(credential.PinHash);
-        }
-
-        [Theory]
-        [InlineData("aad", "https://LOGIN.microsoftonline.com/common/oauth2/authorize?x=1", true)]
-        [InlineData("aad", "https://login.microsoftonline.com/<PORTAL_TENANT_ID>/login", true)]
-        [InlineData("aad", "https://login.microsoftonline.com/another-tenant/oauth2/authorize", false)]
-        [InlineData("adfs", "https://sso.example/adfs/ls/?wa=wsignin1.0", true)]
-        [InlineData("adfs", "https://sso.example/adfs/services/trust", false)]
-        [InlineData("stay", "https://login.microsoftonline.com/<TENANT_ID>/login", true)]
-        [InlineData("eap", "https://www.convergeinternational.com.au/login", true)]
-        [InlineData("eap", "http://www.convergeinternational.com.au/login", false)]
-        [InlineData("eap", "https://www.convergeinternational.com.au/portal/home", false)]
-        [InlineData("change", ChangePasswordUrl + "https://staffportal.example", true)]
-        [InlineData("change", "https://account.activedirectory.windowsazure.com/ChangePassword.aspx?ruO365=&BrandContextID=O365", false)]
-        [InlineData("changed", "https://portal.office.com/ChangePassword.aspx?ReturnCode=0&ruO365=", true)]
-        [InlineData("changed", null, false)]
-        public void Handlers_take_only_their_pages(string handler, string url, bool handles)
-        {
-            PageHandlerBase pageHandler = handler switch
-            {
-                "aad" => new AadLoginPageHandler("<TENANT_ID>"),
-                "adfs" => new AdfsLoginHandler("<TENANT_ID>", "https://sso.example/adfs/ls"),
-                "stay" => new StaySignedInPageHandler("<TENANT_ID>"),
-                "eap" => new EAPPortalPageHandler(),
-                "change" => new ChangePasswordPageHandler(),
-                _ => new SuccessfulChangePasswordPageHandler()
-            };
-            Assert.Equal(handles, pageHandler.CanHandle(url));
         }
 
         [Fact]

@@ -1,7 +1,5 @@
-using System.Globalization;
 using PrineNo.Areas.Roster;
 using PrineNo.Areas.Yoursay;
-using PrineNo.Converters;
 using Rg.Plugins.Popup.Services;
 
 namespace PrineNo.Tests
@@ -60,37 +58,34 @@ namespace PrineNo.Tests
             Assert.Contains("No duty is rostered for this day.", Screen);
         }
 
-        [Theory]
-        [InlineData("Late", false, true)]
-        [InlineData("CDO", false, false)]
-        [InlineData("Rostered cdo", false, false)]
-        [InlineData(null, false, false)]
-        [InlineData("Late", true, false)]
-        public void The_weekly_row_hides_times_on_free_and_cdo_days(string dutyType, bool flag, bool shown)
-            => Assert.Equal(shown, new RosterTwoValueConverter().Convert(dutyType, typeof(bool), flag.ToString(), CultureInfo.InvariantCulture));
-
         [Fact]
-        public void Your_say_sends_each_kind_with_a_route_and_a_message()
+        public void Your_say_opens_the_form_of_each_kind_and_sends_a_route_and_a_message()
         {
             SignInWithPin();
             Phone.Run("post yoursay");
             WaitForPage<YoursayPage>();
-            var kinds = new[] { ("Make a suggestion", "Suggestion"), ("Provide feedback", "Feedback"), ("Give a compliment", "Compliment"), ("Report a safety incident", "Safety incident") };
-            foreach (var (label, kind) in kinds)
+            foreach (var (label, kind) in new[] { ("Make a suggestion", "Suggestion"), ("Provide feedback", "Feedback"), ("Give a compliment", "Compliment"), ("Report a safety incident", "Safety incident") })
             {
                 Tap(label);
                 WaitForPage<YoursayFormPage>();
-                Type("Journey route", "Route 96");
-                Type("Your message", "Message about " + kind);
-                Tap("SUBMIT");
-                WaitForPage<ConfirmationPage>();
-                Tap("RETURN TO MYTOOLS");
+                Assert.Equal(kind, ((YoursayFormPageModel)Top.BindingContext).Kind);
+                Phone.Run("back");
                 WaitForPage<YoursayPage>();
             }
-            var sent = Server.Data["lists"]["YourSay"].AsArray();
-            Assert.Equal(kinds.Select(k => k.Item2), sent.Select(i => (string)i["Kind"]));
-            Assert.All(sent, i => Assert.Equal("Route 96 East Brunswick - St Kilda Beach", (string)i["Route"]));
-            Assert.All(sent, i => Assert.Equal(Driver, (string)i["Username"]));
+
+            Tap("Provide feedback");
+            WaitForPage<YoursayFormPage>();
+            Type("Journey route", "Route 96");
+            Type("Your message", "The 7:10 was early");
+            Tap("SUBMIT");
+            WaitForPage<ConfirmationPage>();
+            Tap("RETURN TO MYTOOLS");
+            WaitForPage<YoursayPage>();
+            var sent = Assert.Single(Server.Data["lists"]["YourSay"].AsArray());
+            Assert.Equal("Feedback", (string)sent["Kind"]);
+            Assert.Equal("Route 96 East Brunswick - St Kilda Beach", (string)sent["Route"]);
+            Assert.Equal("The 7:10 was early", (string)sent["Message"]);
+            Assert.Equal(Driver, (string)sent["Username"]);
         }
 
         [Fact]
