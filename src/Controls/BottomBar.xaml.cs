@@ -95,13 +95,9 @@ namespace PrineNo.Controls
         }
 
         public static readonly BindableProperty NewsCommandProperty =
-            BindableProperty.Create("Command", typeof(ICommand), typeof(BottomBar), null, BindingMode.OneWay);
+            BindableProperty.Create(nameof(NewsCommand), typeof(ICommand), typeof(BottomBar), null, BindingMode.OneWay);
 
-        /// <summary>
-        /// Both bindable properties are registered under the same name, "Command"; only the static
-        /// field differs, so XAML bindings and property lookups by name do not tell the two apart.
-        /// </summary>
         public static readonly BindableProperty MyToolsCommandProperty =
-            BindableProperty.Create("Command", typeof(ICommand), typeof(BottomBar), null, BindingMode.OneWay);
+            BindableProperty.Create(nameof(MyToolsCommand), typeof(ICommand), typeof(BottomBar), null, BindingMode.OneWay);
     }
 }

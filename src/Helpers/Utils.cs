@@ -562,14 +562,16 @@ namespace PrineNo.Helpers
         /// </summary>
         public static void CachePassword(object password)
         {
-            Barrel.Current.Add("TempNewPassword", password, TimeSpan.FromMinutes(1));
+            // The cache serializes what it keeps, and a SecureString serializes without its text,
+            // so the text is kept and made a SecureString again when read.
+            Barrel.Current.Add("TempNewPassword", (password as SecureString)?.ToInsecureString() ?? password, TimeSpan.FromMinutes(1));
         }
 
         public static SecureString GetCachedPassword()
         {
-            var pass = Barrel.Current.Get<SecureString>("TempNewPassword");
+            var pass = Barrel.Current.Get<string>("TempNewPassword");
             if (pass == null) return null;
-            return pass;
+            return pass.ToSecureString();
         }
 
         public static void ResetCachedPassword()

@@ -43,6 +43,10 @@ namespace PrineNo.Tests
             Phone.Run("post https://timetables.example.com/routes");
             WaitForPage<WebViewPage>();
             Assert.Equal("https://timetables.example.com/routes", Url);
+            Phone.Run("post roster");
+            WaitForPage<RosterPage>();
+            ((FreshMvvm.IFreshNavigationService)Phone.App.MainPage).PopToRoot();
+            WaitForPage<MainPage>();
         }
 
         [Fact]
@@ -57,6 +61,13 @@ namespace PrineNo.Tests
             Tap("- Policies and forms");
             Tap("- Safety");
             Assert.Contains("- Safety policy", Screen);
+            Tap("- Safety forms");
+            Tap("Hamburger_Back");
+            Assert.Contains("- Safety policy", Screen);
+            Tap("Hamburger_Back");
+            Assert.Contains("  Policies and forms", Screen);
+            Assert.Contains("- Timetables", Screen);
+            Tap("- Safety");
             Tap("- Incident form");
             Assert.Contains("[browser] https://forms.example.com/incident", Output);
             Tap("- Safety policy");

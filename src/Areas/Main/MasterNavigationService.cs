@@ -153,7 +153,7 @@ namespace PrineNo.Areas.Main
 
 		public virtual async Task PopToRoot(bool animate = true)
 		{
-			await Navigation.PopToRootAsync(animate);
+			await _navigationPage.PopToRootAsync(animate);
 		}
 
 		protected void CreateMenuPage()

@@ -26,6 +26,8 @@ namespace PrineNo.Areas.Main
         List<Menus> menuItems;
         List<Menus> subMenuItems;
         List<Menus> subSubMenuItems;
+        // The lists and titles left at Level 4 and deeper, each pushed when the next level opens.
+        readonly Stack<(List<Menus> Items, string Title)> deeperMenus = new Stack<(List<Menus> Items, string Title)>();
         bool isSubmenu;
         string parentMenu;
         string oldParentMenu;
@@ -280,9 +282,13 @@ namespace PrineNo.Areas.Main
                     }
 
                     // From Level 3 on, the list being left is stored in SubSubMenuItems instead,
-                    // so going back to Level 2 restores the level-2 list.
+                    // so going back to Level 2 restores the level-2 list. From Level 4 on, the
+                    // list and title held there are first pushed, so each back step finds its own.
                     if (Level > 2)
                     {
+                        if (Level > 3)
+                            deeperMenus.Push((SubSubMenuItems, OldOldParentMenu));
+
                         OldOldParentMenu = ParentMenu;
                         ParentMenu = (senderMenu.SelectedItem as Menus).Title;
 
@@ -335,7 +341,7 @@ namespace PrineNo.Areas.Main
             try
             {
                 // Level is lowered before the switch, so the case names the level being returned
-                // to; other values change only Level and leave the list as it is.
+                // to; a value below 0 changes only Level and leaves the list as it is.
                 Level--;
 
                 switch (Level)
@@ -355,6 +361,11 @@ namespace PrineNo.Areas.Main
                     case 2:
                         ParentMenu = OldOldParentMenu;
                         listMenu.ItemsSource = SubSubMenuItems;
+                        break;
+                    case int deeper when deeper > 2:
+                        ParentMenu = OldOldParentMenu;
+                        listMenu.ItemsSource = SubSubMenuItems;
+                        (SubSubMenuItems, OldOldParentMenu) = deeperMenus.Pop();
                         break;
                 }
 
