@@ -25,13 +25,13 @@ namespace PrineNo
             // DependencyService returns the implementation that the platform project registered.
             ISQLiteFactory sqliteFactory = DependencyService.Get<ISQLiteFactory>();
             FreshMvvm.FreshIOC.Container.Register<ISQLiteFactory>(sqliteFactory);
-            DatabaseService dataBaseService = new DatabaseService(FreshMvvm.FreshIOC.Container.Resolve<ISQLiteFactory>());
-            FreshMvvm.FreshIOC.Container.Register<IDatabaseService>(dataBaseService);
+            DatabaseService databaseService = new DatabaseService(FreshMvvm.FreshIOC.Container.Resolve<ISQLiteFactory>());
+            FreshMvvm.FreshIOC.Container.Register<IDatabaseService>(databaseService);
             ICookieService cookieService = DependencyService.Get<ICookieService>();
             FreshMvvm.FreshIOC.Container.Register<ICookieService>(cookieService);
             FreshMvvm.FreshIOC.Container.Register<IRosterProvider>(new RosterProvider());
-            ICustomService customSerice = DependencyService.Get<ICustomService>();
-            FreshMvvm.FreshIOC.Container.Register<ICustomService>(customSerice);
+            ICustomService customService = DependencyService.Get<ICustomService>();
+            FreshMvvm.FreshIOC.Container.Register<ICustomService>(customService);
         }
 
         public static void RegisterAuthenticator()

@@ -17,7 +17,7 @@ namespace PrineNo.Controls
 
         private IUserDialogs dialogService;
 
-        public IUserDialogs _dialogs
+        public IUserDialogs Dialogs
         {
             get => dialogService;
             set
@@ -25,13 +25,13 @@ namespace PrineNo.Controls
                 if (Object.Equals(dialogService, value))
                     return;
                 dialogService = value;
-                this.RaisePropertyChanged(nameof(_dialogs));
+                this.RaisePropertyChanged(nameof(Dialogs));
             }
         }
 
         private bool isSecure;
 
-        public bool _secure
+        public bool IsSecure
         {
             get => isSecure;
             private set
@@ -39,7 +39,7 @@ namespace PrineNo.Controls
                 if (isSecure == value)
                     return;
                 isSecure = value;
-                this.RaisePropertyChanged(nameof(_secure));
+                this.RaisePropertyChanged(nameof(IsSecure));
             }
         }
 
@@ -47,7 +47,7 @@ namespace PrineNo.Controls
 
         public AppLoadingPageModel(IUserDialogs dialogs)
         {
-            _dialogs = dialogs;
+            Dialogs = dialogs;
         }
 
         /// <summary>
@@ -62,8 +62,8 @@ namespace PrineNo.Controls
                 initData = true;
             }
 
-            _secure = (bool)initData;
-            if (!_secure)
+            IsSecure = (bool)initData;
+            if (!IsSecure)
             {
                 HandleInsecureDevice();
             }
@@ -88,18 +88,18 @@ namespace PrineNo.Controls
 
             // On an insecure device the loading overlay is never shown, so it cannot cover the
             // violation dialog.
-            if (!_secure) return;
+            if (!IsSecure) return;
 
-            _dialogs.ShowLoading(Message);
+            Dialogs.ShowLoading(Message);
         }
 
         protected override void ViewIsDisappearing(object sender, EventArgs e)
         {
             base.ViewIsDisappearing(sender, e);
 
-            if (!_secure) return;
+            if (!IsSecure) return;
 
-            _dialogs.HideLoading();
+            Dialogs.HideLoading();
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace PrineNo.Controls
             {
                 title = "Rooted device detected";
             }
-            var result = await _dialogs.ConfirmAsync(new ConfirmConfig
+            var result = await Dialogs.ConfirmAsync(new ConfirmConfig
             {
                 Message = message,
                 OkText = "OK",

@@ -302,7 +302,7 @@ namespace PrineNo.Helpers
             }
         }
 
-        public static async Task SendUserDevivceInfoAsync(UserProfile userProfile)
+        public static async Task SendUserDeviceInfoAsync(UserProfile userProfile)
         {
             try
             {
@@ -359,7 +359,7 @@ namespace PrineNo.Helpers
         /// Runs at most once every five minutes: the cache key expires after 5 minutes, and a
         /// missing key reads as DateTime.MinValue, which always passes the check.
         /// </summary>
-        internal static void RunBackbroundTasks(UserProfile userProfile)
+        internal static void RunBackgroundTasks(UserProfile userProfile)
         {
             var backgroundTasksLastRunKey = "backgroundTasksLastRun";
             var lastRun = Barrel.Current.Get<DateTime>(backgroundTasksLastRunKey);
@@ -370,7 +370,7 @@ namespace PrineNo.Helpers
                 // Fire-and-forget; errors in these tasks are not awaited here.
                 Task.Run(() => YourSayManager.LoadJourneyRoutes());
 #pragma warning disable CS0618 // Type or member is obsolete
-                Task.Run(() => SendUserDevivceInfoAsync(userProfile));
+                Task.Run(() => SendUserDeviceInfoAsync(userProfile));
 #pragma warning restore CS0618 // Type or member is obsolete
                 Task.Run(() => ConfigManager.LoadConfig());
 

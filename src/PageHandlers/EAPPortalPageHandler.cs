@@ -70,10 +70,10 @@ namespace PrineNo.PageHandlers
         private void HandleNavigated(WebView webView, string url, UserCredential credential)
         {
             string userNameValue = "<EAP_USERNAME>";
-            string passwordField = "<EAP_PASSWORD>";
+            string passwordValue = "<EAP_PASSWORD>";
             // Both values are inserted between single quotes without escaping, so they must
             // contain no single quote or backslash.
-            string js = ScriptLoader.LoadEAPLoginScript() + Environment.NewLine + "customEAPPageHandler.executeLogin('" + userNameValue + "','" + passwordField + "');";
+            string js = ScriptLoader.LoadEAPLoginScript() + Environment.NewLine + "customEAPPageHandler.executeLogin('" + userNameValue + "','" + passwordValue + "');";
             Device.BeginInvokeOnMainThread(async () =>
             {
                 try

@@ -23,7 +23,7 @@ namespace PrineNo.PageHandlers
 
         private bool _isShowLoadingScreen = false;
         protected internal HybridWebView _webView;
-        private readonly List<PageHandlerBase> _PageHandlers;
+        private readonly List<PageHandlerBase> _pageHandlers;
         private IUserDialogs _dialogs;
         public bool initialLoad = false;
 
@@ -35,15 +35,15 @@ namespace PrineNo.PageHandlers
         {
             _webView = webView;
             _dialogs = FreshIOC.Container.Resolve<IUserDialogs>();
-            _PageHandlers = new List<PageHandlerBase>();
+            _pageHandlers = new List<PageHandlerBase>();
             // The first match wins, so a handler listed earlier takes every url it shares with a
             // later one.
-            _PageHandlers.Add(new AadLoginPageHandler("<TENANT_ID>"));
-            _PageHandlers.Add(new AdfsLoginHandler("<TENANT_ID>", "https://sso.example/adfs/ls"));
-            _PageHandlers.Add(new StaySignedInPageHandler("<TENANT_ID>"));
-            _PageHandlers.Add(new EAPPortalPageHandler());
-            _PageHandlers.Add(new ChangePasswordPageHandler());
-            _PageHandlers.Add(new SuccessfulChangePasswordPageHandler());
+            _pageHandlers.Add(new AadLoginPageHandler("<TENANT_ID>"));
+            _pageHandlers.Add(new AdfsLoginHandler("<TENANT_ID>", "https://sso.example/adfs/ls"));
+            _pageHandlers.Add(new StaySignedInPageHandler("<TENANT_ID>"));
+            _pageHandlers.Add(new EAPPortalPageHandler());
+            _pageHandlers.Add(new ChangePasswordPageHandler());
+            _pageHandlers.Add(new SuccessfulChangePasswordPageHandler());
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace PrineNo.PageHandlers
         {
             // Stops after the first matching handler that completes. If a handler throws, later
             // matching handlers are still tried.
-            foreach (PageHandlerBase handler in _PageHandlers)
+            foreach (PageHandlerBase handler in _pageHandlers)
             {
                 if (handler.CanHandle(url))
                 {
@@ -87,7 +87,7 @@ namespace PrineNo.PageHandlers
 
         public async Task NavigatedAsync(string url)
         {
-            foreach (PageHandlerBase handler in _PageHandlers)
+            foreach (PageHandlerBase handler in _pageHandlers)
             {
                 if (handler.CanHandle(url))
                 {

@@ -19,17 +19,17 @@ namespace PrineNo.Areas.Authentication
 		IUserDialogs _dialogs;
 		ICookieService _cookieService;
 
-		string _phoneNumber;
+		string _username;
 		/// <summary>
-		/// The property is backed by _phoneNumber. The ordinal check skips raising a change when
+		/// The property is backed by _username. The ordinal check skips raising a change when
 		/// the value is the same.
 		/// </summary>
 		public string Username {
-			get => _phoneNumber;
+			get => _username;
 			set {
-				if (String.Equals(_phoneNumber, value, StringComparison.Ordinal))
+				if (String.Equals(_username, value, StringComparison.Ordinal))
 					return;
-				_phoneNumber = value;
+				_username = value;
 				RaisePropertyChanged();
 			}
 		}
@@ -127,7 +127,7 @@ namespace PrineNo.Areas.Authentication
 									rosterProvider.Load(userProfile, true);
 								}
 
-								Utils.RunBackbroundTasks(userProfile);
+								Utils.RunBackgroundTasks(userProfile);
 								await CoreMethods.PushPageModel<PinPageModel>(AuthenticateViewState.AddPin);
 							}
 							else

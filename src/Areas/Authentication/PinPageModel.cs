@@ -175,7 +175,7 @@ namespace PrineNo.Areas.Authentication
                 SignInAgain("Your account has been locked. Contact your support person to unlock it, then try again.", "Account locked");
                 return;
             }
-            Utils.RunBackbroundTasks(Utils.GetCurrentUserProfile());
+            Utils.RunBackgroundTasks(Utils.GetCurrentUserProfile());
             Application.Current.MainPage = new MasterNavigationService();
         }
 

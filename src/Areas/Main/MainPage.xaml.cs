@@ -51,16 +51,16 @@ namespace PrineNo.Areas.Main
             }
         }
 
-        private DateTime? _lastPasswordPromptCheck = null;
+        private DateTime? _lastPasswordPrompt = null;
         public DateTime? LastPasswordPrompt
         {
-            get => _lastPasswordPromptCheck;
+            get => _lastPasswordPrompt;
             private set
             {
                 // Nullable Equals also works when no value is held, so a null-to-null assignment
                 // raises nothing.
                 if (LastPasswordPrompt.Equals(value)) { return; }
-                _lastPasswordPromptCheck = value;
+                _lastPasswordPrompt = value;
                 OnPropertyChanged();
             }
         }
