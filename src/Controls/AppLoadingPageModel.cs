@@ -142,7 +142,7 @@ namespace PrineNo.Controls
             {
                 title = "Rooted device detected";
             }
-            var result = await Dialogs.ConfirmAsync(new ConfirmConfig
+            await Dialogs.ConfirmAsync(new ConfirmConfig
             {
                 Message = message,
                 OkText = "OK",

@@ -148,8 +148,7 @@ namespace PrineNo.Helpers
 
         public static async Task<UserCredential> GetCredentials()
         {
-            var creds = await CredentialManager.GetCredentials();
-            return creds;
+            return await CredentialManager.GetCredentials();
 
         }
 
@@ -472,8 +471,7 @@ namespace PrineNo.Helpers
 
         public static async Task OpenDefaultAppAsync(string url)
         {
-            var launcherTask = Browser.OpenAsync(url, BrowserLaunchMode.SystemPreferred);
-            await launcherTask;
+            await Browser.OpenAsync(url, BrowserLaunchMode.SystemPreferred);
         }
 
         public static bool IsPayRollUrl(string url)

@@ -42,8 +42,8 @@ namespace PrineNo.PageHandlers
                 // Both the prefixes and the url are lower-cased before comparing, so matching
                 // ignores case. This includes the tenancy id.
                 string tenantUrl = $"https://login.microsoftonline.com/{TenancyId}/oauth2/authorize".ToLower();
-                string commonUrl = ("https://login.microsoftonline.com/common/oauth2/authorize".ToLower());
-                string eapPortalUrl = ("https://login.microsoftonline.com/<PORTAL_TENANT_ID>/login".ToLower());
+                string commonUrl = "https://login.microsoftonline.com/common/oauth2/authorize".ToLower();
+                string eapPortalUrl = "https://login.microsoftonline.com/<PORTAL_TENANT_ID>/login".ToLower();
                 List<string> authenticationServiceUrl = new List<string>()
                 {
                     tenantUrl,

@@ -45,7 +45,7 @@ namespace PrineNo.PageHandlers
                 List<string> authenticationServiceUrl = new List<string>();
                 // The prefix includes the BrandContextID and ruO365 query parameters in this
                 // order. A url with them in another order or missing does not match.
-                authenticationServiceUrl.Add(("https://account.activedirectory.windowsazure.com/ChangePassword.aspx?BrandContextID=O365&ruO365=".ToLower()));
+                authenticationServiceUrl.Add("https://account.activedirectory.windowsazure.com/ChangePassword.aspx?BrandContextID=O365&ruO365=".ToLower());
 
                 foreach (string service in authenticationServiceUrl)
                 {
@@ -79,8 +79,6 @@ namespace PrineNo.PageHandlers
             UserCredential creds = await Utils.GetCredentials();
             // NetworkCredential is used here to turn the SecureString into a plain string.
             string password = new System.Net.NetworkCredential(string.Empty, creds.Password).Password;
-            string usernameValue = credential.Username;
-            SecureString passwordValue = credential.Password;
             // The password is escaped backslash-first so it stays inside the single-quoted
             // JavaScript string. A null password becomes empty.
             string settings =

@@ -38,12 +38,11 @@ namespace PrineNo.PageHandlers
                 // Matches only https urls on exactly this host, compared without regard to case,
                 // and only if the url text contains no "portal" anywhere in the path or query. A
                 // null, empty or relative url never matches.
-                var result = !string.IsNullOrEmpty(url)
+                return !string.IsNullOrEmpty(url)
                     && Uri.TryCreate(url, UriKind.Absolute, out Uri uri)
                     && string.Equals(uri.Scheme, Uri.UriSchemeHttps, StringComparison.OrdinalIgnoreCase)
                     && string.Equals(uri.Host, eapPortalHost, StringComparison.OrdinalIgnoreCase)
                     && !url.Contains("portal", StringComparison.OrdinalIgnoreCase);
-                return result;
             }
             catch (Exception ex)
             {

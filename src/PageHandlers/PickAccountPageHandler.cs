@@ -34,10 +34,10 @@ namespace PrineNo.PageHandlers
             try
             {
                 List<string> authenticationServiceUrl = new List<string>();
-                authenticationServiceUrl.Add(("https://login.microsoftonline.com/login.srf".ToLower()));
+                authenticationServiceUrl.Add("https://login.microsoftonline.com/login.srf".ToLower());
                 // Uses the same url prefixes as StaySignedInPageHandler. If both are in one
                 // handler list, only the earlier one runs unless it throws.
-                authenticationServiceUrl.Add(($"https://login.microsoftonline.com/{TenancyId}/login".ToLower()));
+                authenticationServiceUrl.Add($"https://login.microsoftonline.com/{TenancyId}/login".ToLower());
 
                 foreach (string service in authenticationServiceUrl)
                 {

@@ -40,8 +40,8 @@ namespace PrineNo.PageHandlers
             try
             {
                 List<string> authenticationServiceUrl = new List<string>();
-                authenticationServiceUrl.Add(("https://login.microsoftonline.com/login.srf".ToLower()));
-                authenticationServiceUrl.Add(($"https://login.microsoftonline.com/{TenancyId}/login".ToLower()));
+                authenticationServiceUrl.Add("https://login.microsoftonline.com/login.srf".ToLower());
+                authenticationServiceUrl.Add($"https://login.microsoftonline.com/{TenancyId}/login".ToLower());
 
                 foreach (string service in authenticationServiceUrl)
                 {

@@ -73,8 +73,8 @@ namespace PrineNo.PageHandlers
                     var lastPasswordSet = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
                     var userProfile = Utils.GetCurrentUserProfile();
                     userProfile.PasswordLastSet = lastPasswordSet;
-                    // Cached for one day, not the default, so the profile is soon fetched again
-                    // from the server.
+                    // Cached for one day, after which the profile is fetched again from the
+                    // server.
                     Utils.AddUserProfileToCache(userProfile, 1);
                     Utils.SetLastPasswordSetInCache(lastPasswordSet);
                     await Utils.SaveNewCredential(credential.Username, insecurePassword);

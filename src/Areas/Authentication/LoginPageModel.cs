@@ -61,7 +61,7 @@ namespace PrineNo.Areas.Authentication
 			_dialogs = dialogs;
 			_cookieService = cookieService;
 			IsEnabled = true;
-			PrineNo.Helpers.Utils.ResetUserDetails();
+			Utils.ResetUserDetails();
 		}
 
 		public override void ReverseInit(object returnedData)
@@ -89,7 +89,7 @@ namespace PrineNo.Areas.Authentication
 
 							// Stored user details are cleared before each attempt, so a profile
 							// from an earlier login is never used for this one.
-							PrineNo.Helpers.Utils.ResetUserDetails();
+							Utils.ResetUserDetails();
 
 							_dialogs.ShowLoading("Loading...");
 

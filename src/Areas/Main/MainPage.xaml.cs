@@ -313,28 +313,24 @@ namespace PrineNo.Areas.Main
         /// </summary>
         private async Task<bool> GetUpdateConfirmation(List<ConfigItem> config)
         {
-            bool result = await _dialogs.ConfirmAsync(new ConfirmConfig
+            return await _dialogs.ConfirmAsync(new ConfirmConfig
             {
                 Message = ConfigManager.GetConfigValue(config, "UpdateConfirmationMessage", "New version available - update now?"),
                 OkText = ConfigManager.GetConfigValue(config, "UpdateConfirmationOkText", "Update"),
                 CancelText = ConfigManager.GetConfigValue(config, "UpdateConfirmationCancelText", "Not now"),
                 Title = ConfigManager.GetConfigValue(config, "UpdateConfirmationTitle", "Update to new version")
             });
-
-            return result;
         }
 
         private async Task<bool> GetPasswordUpdateConfirmation(int days)
         {
-            bool result = await _dialogs.ConfirmAsync(new ConfirmConfig
+            return await _dialogs.ConfirmAsync(new ConfirmConfig
             {
                 Message = $"Your password is set to expire in {days} days. Would you like to change it now?",
                 OkText = "Change password",
                 CancelText = "Not now",
                 Title = "Change password"
             });
-
-            return result;
         }
     }
 }

@@ -14,9 +14,8 @@ namespace PrineNo.Areas.Registration
                 // has no effect otherwise.
                 NavigationPage.SetHasNavigationBar(this, false);
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
-                var s = e.ToString();
             }
         }
     }
